@@ -61,8 +61,6 @@ namespace NinjaPrinterInstaller
                     // create the directory where the log will be created
                     try
                     {
-                        // Failure here leaves the loop with i below MAX_TRIES, so created is still
-                        // set to true below.
                         IO.Directory.CreateDirectory(logdir);
                     }
                     catch (Exception)
@@ -77,11 +75,12 @@ namespace NinjaPrinterInstaller
                 }
             }
 
-            if (i >= MAX_TRIES)
+            if (tryCreate)
             {
-                // gave up creating the log
+                // gave up creating the log, it stays inert
                 Console.WriteLine("Unable to Create the log " + logPath + ". Exiting...");
                 created = false;
+                NO_ACCESS = true;
                 return;
             }
 
