@@ -45,7 +45,8 @@ int AddPrinter(const char *server, unsigned int level, PRINTER_INFO_2 *info)
     while ((n = read(fds[0], output + length, sizeof output - 1 - length)) > 0)
         length += n;
     close(fds[0]);
-    waitpid(pid, NULL, 0);
+    if (pid > 0)
+        waitpid(pid, NULL, 0);
 
     error = strstr(output, "Error ");
     if (pid < 0 || length == 0 || error != NULL)
