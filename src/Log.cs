@@ -128,12 +128,11 @@ namespace NinjaPrinterInstaller
             {
                 try
                 {
-                    // Only a SecurityException is caught; other open errors propagate to the
-                    // caller.
+                    // An open refused for rights, or a locked file, leaves the log inert.
                     myLog = new Log();
                     created = true;
                 }
-                catch (System.Security.SecurityException)
+                catch (Exception e) when (e is System.Security.SecurityException || e is UnauthorizedAccessException || e is IO.IOException)
                 {
                     NO_ACCESS = true;
                     return new Log("", false);

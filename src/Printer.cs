@@ -53,10 +53,10 @@ namespace NinjaPrinterInstaller
         /// fields of the struct.
         /// </summary>
         [DllImport("winspool.drv", EntryPoint = "AddPrinter", SetLastError = true, CharSet = CharSet.Auto, CallingConvention = CallingConvention.StdCall)]
-        static extern int AddPrinter(string pName, uint Level, [In] ref PRINTER_INFO_2 pPrinter);
+        static extern IntPtr AddPrinter(string pName, uint Level, [In] ref PRINTER_INFO_2 pPrinter);
 
         [DllImport("winspool.drv", EntryPoint = "ClosePrinter")]
-        static extern int ClosePrinter(int hPrinter);
+        static extern int ClosePrinter(IntPtr hPrinter);
 
         private string script_dir;
 
@@ -271,6 +271,7 @@ namespace NinjaPrinterInstaller
             // the pipe buffer.
             string output = proc.StandardOutput.ReadToEnd();
             proc.WaitForExit();
+            proc.Close();
 
             Console.WriteLine("Output : \r\n" + output);
 
@@ -313,6 +314,7 @@ namespace NinjaPrinterInstaller
             proc.WaitForExit();
 
             Console.Write(proc.ExitCode);
+            proc.Close();
 
             output = output.ToLower();
             drv = drv.ToLower();
@@ -340,13 +342,14 @@ namespace NinjaPrinterInstaller
             proc.WaitForExit();
 
             Console.Write(proc.ExitCode);
+            proc.Close();
 
             output = output.ToLower();
             printer = printer.ToLower();
 
-            // The match needs the "printer name " prefix as in the prnmngr listing, compared in
+            // The match needs a whole "printer name " line as in the prnmngr listing, compared in
             // lower case.
-            if (output.Contains("printer name "+ printer))
+            if (Array.IndexOf(output.Split('\r', '\n'), "printer name "+ printer) >= 0)
                 return true;
             else
                 return false;
@@ -380,9 +383,9 @@ namespace NinjaPrinterInstaller
             Console.WriteLine("adddinnng printer via native API ...");
             // An empty server name means the local machine; the result is a handle, and 0 means
             // failure.
-            int pHandle = AddPrinter("", 2, ref pInfo); // 2 for printer_info_2 structure
+            IntPtr pHandle = AddPrinter("", 2, ref pInfo); // 2 for printer_info_2 structure
             //If the handle is 0, an error occurred
-            if (pHandle == 0)
+            if (pHandle == IntPtr.Zero)
             {
                 exitCode = -1; // error occured
                 // Must be read right after AddPrinter, before another call can overwrite the last

@@ -27,7 +27,7 @@ namespace NinjaPrinterInstaller
         public static Dictionary<string, List<PrinterInfo>> getPrinterList()
         {
             Dictionary<string, List<PrinterInfo>> buildings = new Dictionary<string, List<PrinterInfo>>();
-            // Path is relative to the current directory; the reader is never closed.
+            // Path is relative to the current directory.
             StreamReader f = new StreamReader(Path.GetFullPath("drv\\printers.txt"));
             string line;
             while ((line = f.ReadLine()) != null)
@@ -61,6 +61,7 @@ namespace NinjaPrinterInstaller
                     }
                 }
             }
+            f.Close();
 
             return buildings;
         }

@@ -32,8 +32,8 @@ namespace NinjaPrinterInstaller
         {
             try
             {
-                // The writer is not closed, so the file stays open until the process exits.
                 StreamWriter writer = new StreamWriter("C:\\Windows\\test.txt", true);
+                writer.Close();
             }
             catch (System.Security.SecurityException)
             {

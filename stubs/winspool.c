@@ -18,7 +18,7 @@ typedef struct
     char *pDriverName;
 } PRINTER_INFO_2;
 
-int AddPrinter(const char *server, unsigned int level, PRINTER_INFO_2 *info)
+void *AddPrinter(const char *server, unsigned int level, PRINTER_INFO_2 *info)
 {
     char output[4096] = "";
     size_t length = 0;
@@ -30,7 +30,7 @@ int AddPrinter(const char *server, unsigned int level, PRINTER_INFO_2 *info)
     if (level != 2 || pipe(fds) != 0)
     {
         errno = 87; /* ERROR_INVALID_PARAMETER */
-        return 0;
+        return NULL;
     }
     pid = fork();
     if (pid == 0)
@@ -52,12 +52,12 @@ int AddPrinter(const char *server, unsigned int level, PRINTER_INFO_2 *info)
     if (pid < 0 || length == 0 || error != NULL)
     {
         errno = error != NULL ? atoi(error + 6) : 87;
-        return 0;
+        return NULL;
     }
-    return 1;
+    return (void *)1; /* any non-null handle */
 }
 
-int ClosePrinter(int printer)
+int ClosePrinter(void *printer)
 {
     return 1;
 }

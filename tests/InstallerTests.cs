@@ -33,7 +33,7 @@ namespace NinjaPrinterInstaller.Tests
             File.Delete(logPath);
         }
 
-        // written once: the program never closes its reader of printers.txt
+        // the printers of all the tests
         static InstallerTests()
         {
             File.WriteAllLines("drv/printers.txt", printers);
@@ -131,14 +131,23 @@ namespace NinjaPrinterInstaller.Tests
         [Fact]
         public void installPrinterAddsTheQueueThroughTheScripts()
         {
+            Assert.Equal(0, new Printer().installPrinter("Lab 2", "127.0.0.22", Printer.HP_4250));
             Assert.Equal(0, new Printer().installPrinter("Lab", "127.0.0.21", Printer.HP_4250));
-            Assert.Equal(new string[] { "Lab\tHP LaserJet 4250 PS\t127.0.0.21" }, stateLines("queues"));
+            Assert.Equal(new string[] { "Lab 2\tHP LaserJet 4250 PS\t127.0.0.22", "Lab\tHP LaserJet 4250 PS\t127.0.0.21" },
+                stateLines("queues"));
         }
 
-        [Fact]
-        public void installGoesOnWithoutLogWhenTheLogFolderCannotBeMade()
+        // the log folder can't be made, or the log file is held open elsewhere
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void installGoesOnWithoutLogWhenTheLogCannotBeOpened(bool locked)
         {
-            File.WriteAllText(logPath, "");
+            if (locked)
+                Directory.CreateDirectory(logPath);
+            else
+                File.WriteAllText(logPath, "");
+            using (FileStream held = locked ? File.Open(Path.Combine(logPath, Log.LOGFILE), FileMode.Create, FileAccess.ReadWrite, FileShare.None) : null)
             using (Form1 form = openForm("B1", 0))
             {
                 control<Button>(form, "installButton").PerformClick();
