@@ -183,8 +183,7 @@ namespace NinjaPrinterInstaller
             string args = "-a -r \"" + cleanArg(name) + "\" -h \"" + cleanArg(addr) +
                 "\" -o lpr -q public -md -2e";
 
-            int exitCode =  runScript(script, args);
-            return exitCode;
+            return runScript(script, args);
         }
 
         public void addPrinterWMI(string printer, string driver, string port)
@@ -349,7 +348,7 @@ namespace NinjaPrinterInstaller
 
             // The match needs a whole "printer name " line as in the prnmngr listing, compared in
             // lower case.
-            if (Array.IndexOf(output.Split('\r', '\n'), "printer name "+ printer) >= 0)
+            if (Array.IndexOf(output.Split('\r', '\n'), "printer name " + printer) >= 0)
                 return true;
             else
                 return false;
