@@ -188,14 +188,14 @@ namespace NinjaPrinterInstaller
 
         public void addPrinterWMI(string printer, string driver, string port)
         {
-            ManagementClass Printer = new ManagementClass("Win32_Printer");
-            ManagementObject NewPrinter = Printer.CreateInstance();
-            NewPrinter["DriverName"] = driver;
-            NewPrinter["PortName"] = port;
-            NewPrinter["DeviceID"] = printer;
+            ManagementClass printerClass = new ManagementClass("Win32_Printer");
+            ManagementObject newPrinter = printerClass.CreateInstance();
+            newPrinter["DriverName"] = driver;
+            newPrinter["PortName"] = port;
+            newPrinter["DeviceID"] = printer;
             // Create the print queue
             Console.WriteLine("Saving Printer ....");
-            NewPrinter.Put();
+            newPrinter.Put();
             Console.WriteLine("DONE");
         }
 
